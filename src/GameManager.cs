@@ -231,22 +231,16 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Seconds are not zero-padded: 150 shows "2 : 30" and 65 shows "1 : 5". At zero the race fails
+    /// Seconds are zero-padded: 150 shows "2 : 30" and 65 shows "1 : 05". At zero the race fails
     /// with reason 1 unless it has already ended.
     /// </summary>
     public IEnumerator TimerCoroutine()
     {
         yield return null;
 
-        timerText.text = (timeLeft / 60) + colonText + (timeLeft % 60);
-
-        // The opening value is shown again by the first loop pass, so it stays on screen for about
-        // two seconds.
-        yield return waitOneSec;
-
         while (timeLeft > 0)
         {
-            timerText.text = (timeLeft / 60) + colonText + (timeLeft % 60);
+            timerText.text = (timeLeft / 60) + colonText + (timeLeft % 60).ToString("00");
             yield return waitOneSec;
             timeLeft--;
         }
@@ -310,7 +304,7 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds the 200-coin finish bonus to the in-memory total shown on the panel.
+    /// Adds the 200-coin finish bonus to the total shown on the panel and saves it.
     /// </summary>
     public void MissionComplete()
     {
@@ -319,6 +313,7 @@ public class GameManager : MonoBehaviour
         isGameOver = true;
         SoundManager.instance.PlayOneShotClip(SoundManager.instance.levelCompleteClip);
         coins += 200;
+        PlayerPrefs.SetInt("Coins", coins);
         coinsTextGameComplete.text = "Coins: " + coins.ToString();
         if (timerCoroutine != null)
             StopCoroutine(timerCoroutine);

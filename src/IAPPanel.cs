@@ -23,10 +23,12 @@ public class IAPPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Refreshes the coin count every time the panel opens.
+    /// Refreshes the coin count and the saved video counts every time the panel opens.
     /// </summary>
     void OnEnable()
     {
+        v2Count = PlayerPrefs.GetInt("Video2Count");
+        v3Count = PlayerPrefs.GetInt("Video3Count");
         coinsText.text = PlayerPrefs.GetInt("Coins").ToString();
         reward1Text.text = "0 / 1";
         reward2Text.text = v2Count + " / 3";

@@ -37,8 +37,8 @@ public class LevelSelection : MonoBehaviour
     }
 
     /// <summary>
-    /// Buttons are set to 0, 0.1 … 1.2, then 1.1 down to 0.8, then 0.9, where they stay. There is
-    /// one step per wait.
+    /// Buttons are set to 0, 0.1 … 1.1, then 1.2 down to 0.9, then 0.8 up to 1, where they stay.
+    /// There is one step per wait.
     /// </summary>
     IEnumerator ButtonsAnim()
     {
@@ -65,7 +65,7 @@ public class LevelSelection : MonoBehaviour
 
         }
 
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < 3; i++)
         {
             yield return wait;
             for (int j = 0; j < levelButtons.Length; j++)
