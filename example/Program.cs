@@ -91,7 +91,9 @@ public static class Host
         foreach (GameObject car in Cars())
         {
             InfoList info = car.GetComponent<InfoList>();
-            string line = info.isPlayerCar ? "Player " + car.name.Replace("(Clone)", "") + " nitro " + car.GetComponent<RCC_CarControllerV3>().NoS : CarName(car);
+            string line = (info.isPlayerCar ? "Player " : "") + car.name.Replace("(Clone)", "");
+            if (info.isPlayerCar)
+                line += " nitro " + car.GetComponent<RCC_CarControllerV3>().NoS;
             Console.WriteLine(line + (info.textMesh.gameObject.activeInHierarchy ? " [" + info.textMesh.text + "]" : ""));
         }
     }

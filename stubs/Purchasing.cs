@@ -19,7 +19,6 @@ namespace UnityEngine.Purchasing
     public class Product
     {
         public string id;
-        public ProductType type;
         public string localizedPriceString;
     }
 
@@ -29,7 +28,7 @@ namespace UnityEngine.Purchasing
 
         public static ConfigurationBuilder Instance() => new ConfigurationBuilder();
 
-        public void AddProduct(string id, ProductType type) => products.Add(new Product { id = id, type = type });
+        public void AddProduct(string id, ProductType type) => products.Add(new Product { id = id });
     }
 
     public static class UnityPurchasing
