@@ -29,11 +29,25 @@ public class LevelSelection : MonoBehaviour
 
     bool canClick = true;
 
+    Vector3 slideEnd;
+
     void OnEnable()
     {
         lapsText.text = laps[currenLevel].ToString();
         opponentsText.text = opponents[currenLevel].ToString();
         CheckUnlockLevels();
+    }
+
+    /// <summary>
+    /// Disabling the panel stops Move, so a slide still running is finished here.
+    /// </summary>
+    void OnDisable()
+    {
+        if (!canClick)
+        {
+            content.anchoredPosition = slideEnd;
+            canClick = true;
+        }
     }
 
     /// <summary>
@@ -119,6 +133,7 @@ public class LevelSelection : MonoBehaviour
     IEnumerator Move(int toMove)
     {
         Vector3 pos = content.anchoredPosition;
+        slideEnd = pos + new Vector3(toMove * 20, 0, 0);
 
         for (int i = 0; i < 20; i++)
         {

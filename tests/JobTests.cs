@@ -113,6 +113,7 @@ public class JobTests
         Assert.Contains("Content at -400", panel);
         Assert.Contains("Laps: 2\n    Opponents: 2", panel);
         Assert.Contains("Content at 0", Do("click Left", "wait 1", "show"));
+        Assert.Contains("Content at -800", Do("click Right", "wait 0.1", "click LevelBack", "click Vehicle0", "click Right", "wait 1", "show"));
         Assert.Contains("Level1 cannot be clicked", Do("click Level1"));
         Do("click LevelBack");
         Assert.True(Shown("VehiclePanel") && !Shown("LevelPanel"));
