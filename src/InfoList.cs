@@ -15,7 +15,7 @@ public class InfoList : MonoBehaviour
     public float distanceToNextTrigger;
     public float prevDistance;
     public Transform nextLapTrigger;
-    Transform m_Trnasform;
+    Transform m_Transform;
     public int rank;
     float minDistance;
     public TextMeshPro textMesh;
@@ -24,11 +24,11 @@ public class InfoList : MonoBehaviour
     void Start()
     {
         // The first checkpoint expected is child 0, and every child counts toward a lap.
-        nextLapTrigger = GameManager.instance.trackInfo.checkPoints.GetChild(0).transform;
+        nextLapTrigger = GameManager.instance.trackInfo.checkPoints.GetChild(0);
         totalCheckPoints = GameManager.instance.trackInfo.checkPoints.childCount;
-        m_Trnasform = GetComponent<Transform>();
+        m_Transform = GetComponent<Transform>();
         textMesh.gameObject.SetActive(false);
-        distanceToNextTrigger = Vector3.Distance(nextLapTrigger.position, m_Trnasform.position);
+        distanceToNextTrigger = Vector3.Distance(nextLapTrigger.position, m_Transform.position);
         distanceToNextTrigger = Mathf.Abs(distanceToNextTrigger);
         prevDistance = distanceToNextTrigger;
 
@@ -45,7 +45,7 @@ public class InfoList : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        distanceToNextTrigger = Vector3.Distance(nextLapTrigger.position, m_Trnasform.position);
+        distanceToNextTrigger = Vector3.Distance(nextLapTrigger.position, m_Transform.position);
         distanceToNextTrigger = Mathf.Abs(distanceToNextTrigger);
     }
 
