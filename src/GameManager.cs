@@ -171,7 +171,7 @@ public class GameManager : MonoBehaviour
         rCC_Camera.playerCar = vehicleObj.transform;
     }
 
-    void PopulatePosiotionManagerData()
+    void PopulatePositionManagerData()
     {
         positionManager.listOfCars = new List<CarPos>(levelsInfo[currentLevel].totalVehicles);
     }
