@@ -378,23 +378,23 @@ public class GameManager : MonoBehaviour
 
         // Star count: 1st gives 3, 2nd gives 2, any other rank gives 1. With three star images,
         // 3rd place shows one yellow and two grey.
-        int x = 0;
+        int starCount = 0;
         if (pos == 1)
         {
-            x = 3;
+            starCount = 3;
         }
         else if (pos == 2)
         {
-            x = 2;
+            starCount = 2;
         }
         else
         {
-            x = 1;
+            starCount = 1;
         }
 
         for (int i = 0; i < stars.Length; i++)
         {
-            if (i < x)
+            if (i < starCount)
             {
                 stars[i].sprite = starYellow;
 
