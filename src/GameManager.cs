@@ -183,7 +183,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     IEnumerator LightsAnim()
     {
-        redLightsMat.SetColor("_Color", new Color(1f, 0, 0f));
+        redLightsMat.SetColor("_Color", Color.red);
         greenLightsMat.SetColor("_Color", new Color(0f, 0.2f, 0));
 
         countText.text = "3";
