@@ -64,10 +64,10 @@ public class IAPPanel : MonoBehaviour
     {
         if (currentReward == 1)
         {
-            int _c = PlayerPrefs.GetInt("Coins");
-            _c += 300;
-            PlayerPrefs.SetInt("Coins", _c);
-            coinsText.text = _c.ToString();
+            int coins = PlayerPrefs.GetInt("Coins");
+            coins += 300;
+            PlayerPrefs.SetInt("Coins", coins);
+            coinsText.text = coins.ToString();
         }
         else if (currentReward == 2)
         {
@@ -75,10 +75,10 @@ public class IAPPanel : MonoBehaviour
             if (v2Count >= 3)
             {
                 v2Count = 0;
-                int _c = PlayerPrefs.GetInt("Coins");
-                _c += 1500;
-                PlayerPrefs.SetInt("Coins", _c);
-                coinsText.text = _c.ToString();
+                int coins = PlayerPrefs.GetInt("Coins");
+                coins += 1500;
+                PlayerPrefs.SetInt("Coins", coins);
+                coinsText.text = coins.ToString();
             }
             reward2Text.text = v2Count + " / 3";
             PlayerPrefs.SetInt("Video2Count", v2Count);
@@ -89,10 +89,10 @@ public class IAPPanel : MonoBehaviour
             if (v3Count >= 5)
             {
                 v3Count = 0;
-                int _c = PlayerPrefs.GetInt("Coins");
-                _c += 3000;
-                PlayerPrefs.SetInt("Coins", _c);
-                coinsText.text = _c.ToString();
+                int coins = PlayerPrefs.GetInt("Coins");
+                coins += 3000;
+                PlayerPrefs.SetInt("Coins", coins);
+                coinsText.text = coins.ToString();
             }
             PlayerPrefs.SetInt("Video3Count", v3Count);
         }
