@@ -56,7 +56,7 @@ public class LevelSelection : MonoBehaviour
     /// </summary>
     IEnumerator ButtonsAnim()
     {
-        Vector3 scale = new Vector3(0, 0, 0);
+        Vector3 scale = Vector3.zero;
         Vector3 scaleInc = new Vector3(0.1f, 0.1f, 0.1f);
         for (int i = 0; i < 12; i++)
         {
