@@ -11,9 +11,9 @@ using Object = UnityEngine.Object;
 /// <summary>
 /// Drives the example's scenes with the commands a player types, from "home" with fresh PlayerPrefs.
 /// </summary>
-public class JobTests
+public class GameTests
 {
-    public JobTests()
+    public GameTests()
     {
         PlayerPrefs.Path = Path.Combine(Path.GetTempPath(), "game-tests-playerprefs.txt");
         PlayerPrefs.DeleteAll();
